@@ -1,0 +1,11 @@
+using TELSALIA.Process;
+
+namespace Giant.Scene.PlayerSelect
+{
+	public class TheModel : SceneModel
+	{
+		void Awake()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using TELSALIA.Process;
+
+namespace Giant.Scene.Reward
+{
+	public class TheModel : SceneModel
+	{
+		void Awake()
+		{
+		}
+	}
+}
