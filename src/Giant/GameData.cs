@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using Giant.Constant;
 using Giant.MasterData;
 using TELSALIA.Utility;
 using TELSALIA.Foundation;

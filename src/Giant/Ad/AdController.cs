@@ -102,9 +102,15 @@ namespace Giant.Ad
 		}
 
 
-        public void ShowIntersAd( int index = 0 )
+        public enum IntersAdType
         {
-            IntersAd.showIntersAd(IntersAd.gameObject, index);
+            BeforePlaying,
+        }
+
+
+        public void ShowIntersAd( IntersAdType index = 0 )
+        {
+            IntersAd.showIntersAd(IntersAd.gameObject, (int)index);
         }
 
 

@@ -7,7 +7,6 @@ using TELSALIA.UI;
 using TELSALIA.Media;
 using Giant.DataModel;
 using Giant.MasterData;
-using Giant.UI;
 using Giant.Enum;
 using Giant.Common;
 

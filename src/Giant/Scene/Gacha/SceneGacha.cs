@@ -11,7 +11,6 @@ using Giant.Common;
 using SWorker;
 using Giant.DataModel;
 using Giant.MasterData;
-using Giant.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

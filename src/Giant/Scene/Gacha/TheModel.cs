@@ -1,5 +1,4 @@
 using TELSALIA.Process;
-using Giant.UI;
 
 namespace Giant.Scene.Gacha {
 public class TheModel : SceneModel {

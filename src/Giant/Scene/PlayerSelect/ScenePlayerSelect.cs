@@ -10,7 +10,6 @@ using Giant.Ad;
 using Giant.Common;
 using Giant.DataModel;
 using Giant.MasterData;
-using Giant.Transition;
 
 namespace Giant.Scene.PlayerSelect
 {

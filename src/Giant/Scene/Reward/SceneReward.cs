@@ -7,7 +7,6 @@ using Giant.Ad;
 using Giant.Common;
 using Giant.DataModel;
 using Giant.MasterData;
-using Giant.Transition;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -494,9 +494,9 @@ namespace Giant.Scene.Runner
 			}
 			
 			
-			Vector3 d = this.transform.localEulerAngles;
-			d.y = _baseRotation.y + _currentDegrees;
-			this.transform.localEulerAngles = d;
+			Vector3 e = this.transform.localEulerAngles;
+			e.y = _baseRotation.y + _currentDegrees;
+			this.transform.localEulerAngles = e;
 			
 			return r;
 		}

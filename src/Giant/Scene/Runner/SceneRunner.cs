@@ -178,7 +178,7 @@ namespace Giant.Scene.Runner
         {
             var result = StateStackResult.Yield;
             if (Sm.Began) {
-                var pulled = GameData.PullArgv("SceneRunner", null) as Dictionary<string, object>;
+                var pulled = GameData.PullArgv("SceneRunner") as Dictionary<string, object>;
                 if (pulled != null) {
                     _argv = pulled;
                 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GS.Util;
 using TELSALIA.Utility;
 using TELSALIA.Foundation;
 using TELSALIA.Process;
