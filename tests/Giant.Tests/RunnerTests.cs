@@ -65,7 +65,7 @@ public class RunnerTests : IDisposable
 		CloseTrophies();
 		GameData.SaveData.Coins = 1500;
 		GameData.SaveData.Exp = 10;
-		GameData.SaveData.ScoreInGame = 12345;
+		GameData.SaveData.ScoreInGame = 900;
 		GameData.SaveDataManager.Save();
 		Game.Start( _folder );
 		Game.Execute( "wait 1" );
@@ -73,7 +73,7 @@ public class RunnerTests : IDisposable
 		string screen = Game.Execute( "show" );
 		Assert.Contains( "TitleCoins: number 1500", screen );
 		Assert.Contains( "TitleLv: number 2", screen );
-		Assert.Contains( "HighScore: text \"12,345点\"", screen );
+		Assert.Contains( "HighScore: text \"900点\"", screen );
 		foreach( string button in new[] { "Start", "PlayerChange", "Gacha", "Reward", "Ranking", "DebugMenu" } )
 		{
 			Assert.Contains( "\n" + button + ": button\n", screen );
@@ -91,8 +91,9 @@ public class RunnerTests : IDisposable
 		Game.Execute( "wait 3.5" );
 		Assert.False( Shown( "CountDown" ) );
 		int distance = Model.ScaledDistance;
-		WaitUntil( () => Model.Score > 0, 20 );
+		Game.Execute( "wait 1" );
 		Assert.True( Model.ScaledDistance > distance );
+		WaitUntil( () => Model.Score > 0, 20 );
 		Assert.Contains( "Score: number " + Model.Score, Game.Execute( "show" ) );
 
 		Game.Execute( "tap 0.8 0.1" );

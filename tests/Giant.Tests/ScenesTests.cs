@@ -85,7 +85,7 @@ public class ScenesTests
 		Assert.Equal(before.Sum() + 1, drawn.Sum());
 
 		// The redraw panel offers OK and the ad movie; the movie gives the draw back and draws again for free.
-		Assert.Contains("AdMovie: button\n", Run("wait 6", "show"));
+		Assert.Matches("(?m)^AdMovie: button$", Run("wait 6", "show"));
 		Run("click AdMovie", "wait 3");
 		Assert.Equal("Gacha", Scene());
 		Assert.Equal(2000, Saved().Coins);
