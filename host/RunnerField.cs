@@ -1,5 +1,4 @@
 // The Runner scene's scroll prefabs, one per terrain id, as the project's prefab assets hold them.
-using System.Collections.Generic;
 using UnityEngine;
 using Giant.Scene.Runner;
 using B = Host.Build;

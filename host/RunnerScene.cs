@@ -2,7 +2,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TELSALIA.Process;
-using TELSALIA.UI;
 using Giant;
 using Giant.Common;
 using Giant.DataModel;

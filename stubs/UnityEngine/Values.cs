@@ -114,7 +114,12 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random _random = new System.Random();
+		static System.Random _random = new System.Random();
+
+		public static void InitState(int seed)
+		{
+			_random = new System.Random(seed);
+		}
 
 		// Both ends included.
 		public static float Range(float minInclusive, float maxInclusive)

@@ -13,6 +13,8 @@ public class RunnerTests : IDisposable
 
 	public RunnerTests()
 	{
+		// The field is random: one seed keeps every run of a test on the same course.
+		UnityEngine.Random.InitState( 1 );
 		Game.Start( _folder );
 		Game.Execute( "wait 1" );
 	}
@@ -117,9 +119,11 @@ public class RunnerTests : IDisposable
 		Assert.Contains( "HpBar: hp 0.00", screen );
 
 		Game.Execute( "click AdMovie" );
-		Game.Execute( "wait 8" );
+		Game.Execute( "wait 2.5" );
 		Assert.False( Shown( "AdMovie" ) );
-		Assert.True( Model.CurrentHp > Model.MaxHp - 100f );
+		Assert.True( Shown( "CountDown" ) );
+		Assert.Equal( Model.MaxHp, Model.CurrentHp );
+		Game.Execute( "wait 5" );
 		int distance = Model.ScaledDistance;
 		Game.Execute( "wait 1" );
 		Assert.True( Model.ScaledDistance > distance );
@@ -157,9 +161,10 @@ public class RunnerTests : IDisposable
 	public void TitleGrantsAReachedTrophyOncePerTap()
 	{
 		var trophy = GameData.TrophyMaster[40];
+		string screen = Game.Execute( "show" );
+		Assert.Contains( "AchieveDescription: text \"" + GameData.GetLocalizedText( trophy.DescriptionId, "" ) + "\"", screen );
+		Assert.Contains( "AchieveReward: text \"ガチャに追加されました！\"", screen );
 		Assert.True( GameData.SaveData.HasGrantedReward( 40 ) );
-		Assert.True( Shown( "AchieveDescription" ) );
-		Assert.Contains( "AchieveReward: text \"ガチャに追加されました！\"", Game.Execute( "show" ) );
 		Assert.False( GameData.SaveData.HasGrantedReward( 41 ) );
 		Game.Execute( "tap 0.5 0.5" );
 		Game.Execute( "wait 2" );
@@ -170,7 +175,6 @@ public class RunnerTests : IDisposable
 		Game.Start( _folder );
 		Game.Execute( "wait 2" );
 		Assert.False( Shown( "AchieveDescription" ) );
-		Assert.NotNull( trophy );
 	}
 
 	[Fact]
