@@ -21,7 +21,7 @@ namespace TELSALIA.Foundation
 			// Resets the bundle, state and count before the entry's values are copied in.
 			Clear();
 
-			Path = info.Path;
+			Path = System.IO.Path.ChangeExtension(info.Path, null);
 			Version = info.Version;
 			Crc = info.Crc;
 

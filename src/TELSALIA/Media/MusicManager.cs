@@ -31,7 +31,7 @@ namespace TELSALIA.Media
 		public float Volume
 		{
 			get { return _volume; }
-			set { _volume = Mathf.Clamp01( value ); _source.volume = _volume; }
+			set { _volume = Mathf.Clamp01( value ); _source.volume = _volume * _moveVolume; }
 		}
 		
 		public bool IsPlaying

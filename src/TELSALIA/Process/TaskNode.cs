@@ -243,7 +243,7 @@ namespace TELSALIA.Process
             }
             else
             {
-                SlaveMode = true;
+                item.SlaveMode = true;
                 if (_waiting == null) _waiting = new List<TaskNode>();
                 _waiting.Add(item);
             }
