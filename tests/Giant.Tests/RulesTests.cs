@@ -20,6 +20,7 @@ public class RulesTests
 	static void Boot()
 	{
 		var folder = Path.Combine( Path.GetTempPath(), "giant-rules-" + Path.GetRandomFileName() );
+		UnityEngine.Random.InitState( 1 );
 		Game.Start( folder );
 		for( int id = 40; id <= 42; id++ ) GameData.SaveData.GiveReward( id );
 		GameData.SaveDataManager.Save();
@@ -250,7 +251,9 @@ public class RulesTests
 		Assert.Equal( score + 10, Model.Score );
 
 		// Past the screen's edge behind the giant, it goes back to the pool.
-		Game.Execute( "wait 3" );
+		float z = 0f;
+		for( int i = 0; i < 300 && building.gameObject.activeSelf; i++ ) { z = building.transform.localPosition.z; Engine.Frame(); }
+		Assert.True( z < -8f );
 		Assert.False( building.gameObject.activeSelf );
 		Assert.Equal( "Pool", building.transform.parent.name );
 	}

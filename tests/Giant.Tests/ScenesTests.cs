@@ -15,6 +15,7 @@ public class ScenesTests
 	static void Boot(Action<SaveData> arrange = null)
 	{
 		var folder = Path.Combine(Path.GetTempPath(), "giant-scenes-" + Path.GetRandomFileName());
+		UnityEngine.Random.InitState(1);
 		Game.Start(folder);
 		for (int id = 40; id <= 42; id++) GameData.SaveData.GiveReward(id);
 		if (arrange != null) arrange(GameData.SaveData);
