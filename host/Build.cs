@@ -1,4 +1,4 @@
-// The host's helpers for building objects as a scene file or prefab would (see HOST_API.md: this API is fixed, other host files use it).
+// The host's helpers for building objects as a scene file or prefab would: make objects, set serialized fields, wire events.
 using System;
 using System.Reflection;
 using UnityEngine;
