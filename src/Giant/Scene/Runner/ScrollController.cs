@@ -364,7 +364,7 @@ namespace Giant.Scene.Runner {
                     var stripSource = stripSet[i];
                     int prob = stripSource.Probability;
                     n -= prob;
-                    if( n <= 0){
+                    if( n < 0){
                         strips[0] = GetStripWithGroupName_( stripSource.Strip1);
                         strips[1] = GetStripWithGroupName_( stripSource.Strip2);
                         strips[2] = GetStripWithGroupName_( stripSource.Strip3);
