@@ -15,12 +15,16 @@ namespace Host
 {
 	public static class Game
 	{
+		// A paused application runs no frames.
+		static bool _paused;
+
 		// Set by `quit`.
 		public static bool Quit { get; private set; }
 
 		public static void Start( string persistentFolder )
 		{
 			Quit = false;
+			_paused = false;
 			Engine.Reset();
 			Engine.SetPersistentDataPath( persistentFolder );
 			Engine.DefineLayer( 8, "Landform" );
@@ -44,7 +48,7 @@ namespace Host
 			switch( w[0] )
 			{
 			case "wait":
-				Engine.Run( Num( w[1] ) );
+				if( !_paused ) Engine.Run( Num( w[1] ) );
 				return "";
 			case "tap":
 				var at = new Vector2( Num( w[1] ) * Screen.width, Num( w[2] ) * Screen.height );
@@ -54,6 +58,7 @@ namespace Host
 				return "";
 			case "swipe":
 				int frames = Math.Max( 1, (int)Math.Round( Num( w[2] ) * Application.targetFrameRate ) );
+				if( w[1] != "left" && w[1] != "right" ) return "unknown direction " + w[1];
 				float sign = w[1] == "left" ? -1f : 1f;
 				var from = new Vector2( 0.5f * Screen.width, 0.5f * Screen.height );
 				var to = from + new Vector2( sign * 0.3f * Screen.width, 0f );
@@ -85,7 +90,8 @@ namespace Host
 				return "";
 			case "pause":
 			case "resume":
-				Engine.SendApplicationPause( w[0] == "pause" );
+				_paused = w[0] == "pause";
+				Engine.SendApplicationPause( _paused );
 				return "";
 			case "show":
 				return Show();

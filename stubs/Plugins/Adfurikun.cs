@@ -13,7 +13,8 @@ public class AdfurikunMovieRewardUtility : MonoBehaviour
 		AdClose,
 	}
 
-	const int PlayingFrames = 30;
+	// A full-screen ad pauses the game on a device: here the movie is over within a third of a second.
+	const int PlayingFrames = 10;
 
 	GameObject _srcObject;
 	bool _initialized;
