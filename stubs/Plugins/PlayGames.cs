@@ -32,16 +32,13 @@ namespace GooglePlayGames
 	public class PlayGamesUserProfile : IUserProfile
 	{
 		readonly string _displayName;
-		readonly string _playerId;
 
 		public PlayGamesUserProfile(string displayName, string playerId, string avatarUrl)
 		{
 			_displayName = displayName;
-			_playerId = playerId;
 		}
 
 		public string userName { get { return _displayName; } }
-		public string id { get { return _playerId; } }
 	}
 
 	public class PlayGamesLocalUser : PlayGamesUserProfile, ILocalUser

@@ -22,9 +22,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public bool dragging { get; set; }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)

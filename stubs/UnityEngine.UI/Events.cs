@@ -28,11 +28,6 @@ namespace UnityEngine.Events
 			_calls.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			_calls.Remove(call);
-		}
-
 		public override void RemoveAllListeners()
 		{
 			_calls.Clear();
@@ -52,11 +47,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			_calls.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			_calls.Remove(call);
 		}
 
 		public override void RemoveAllListeners()

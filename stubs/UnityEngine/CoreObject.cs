@@ -27,15 +27,11 @@ namespace UnityEngine
 
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static implicit operator bool(Object o) { return Alive(o); }
-
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && _destroyed); }
 
 		public override int GetHashCode() { return base.GetHashCode(); }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
 
@@ -69,24 +65,16 @@ namespace UnityEngine
 		internal bool _active = true;
 		internal bool _asset;
 		internal bool _persistent;
-		internal bool _woken;
 		int _layer;
 		string _tag = "Untagged";
 
 		GameObject(bool bare) { Engine._objects.Add(this); }
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(true)
 		{
 			_name = name;
 			_transform = new Transform();
 			Attach(_transform);
-		}
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
 		}
 
 		internal static GameObject CreateBare(string name)
@@ -161,14 +149,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponent(Type type)
-		{
-			foreach (var c in _components) {
-				if (type.IsInstanceOfType(c)) return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			var list = new List<T>();
@@ -200,8 +180,6 @@ namespace UnityEngine
 			foreach (var child in go._transform._children) Collect(child._gameObject, includeInactive, list);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (var c in _components.ToArray()) {
@@ -220,21 +198,13 @@ namespace UnityEngine
 
 		public Transform transform { get { return _gameObject._transform; } }
 
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-
 		internal override string GetName() { return _gameObject.name; }
 
 		internal override void SetName(string value) { _gameObject.name = value; }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component
@@ -242,8 +212,6 @@ namespace UnityEngine
 		internal bool _enabled = true;
 
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
-
-		public bool isActiveAndEnabled { get { return _enabled && _gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour

@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		internal static float _deltaTime;
 		internal static float _unscaledDeltaTime;
-		internal static float _time;
 		internal static float _timeSinceLevelLoad;
 		internal static float _timeScale = 1f;
 
@@ -17,8 +16,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
 
 		public static float fixedDeltaTime { get { return 1f / Engine.Fps; } }
-
-		public static float time { get { return _time; } }
 
 		public static float timeSinceLevelLoad { get { return _timeSinceLevelLoad; } }
 
@@ -60,13 +57,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float _seconds;
-
-		public WaitForSeconds(float seconds) { _seconds = seconds; }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
 	}
@@ -77,7 +67,6 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		internal object _wait;
 		internal int _readyFrame;
-		internal float _until;
 		internal bool _done;
 
 		internal Coroutine() { }

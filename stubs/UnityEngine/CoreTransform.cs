@@ -51,8 +51,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 eulerAngles { get { return ToEuler(WorldRotM()); } }
-
 		public Quaternion rotation
 		{
 			get { return (object)_parent != null ? _parent.rotation * Quaternion.Euler(_localEulerAngles) : Quaternion.Euler(_localEulerAngles); }
@@ -60,15 +58,7 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return Apply(WorldRotM(), new Vector3(0f, 0f, 1f)); } }
 
-		public Vector3 up { get { return Apply(WorldRotM(), new Vector3(0f, 1f, 0f)); } }
-
-		public Vector3 right { get { return Apply(WorldRotM(), new Vector3(1f, 0f, 0f)); } }
-
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-
-		public int childCount { get { return _children.Count; } }
-
-		public Transform GetChild(int index) { return _children[index]; }
 
 		public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 

@@ -64,7 +64,6 @@ namespace UnityEngine
 			_fixedTime = 0f;
 			Time._deltaTime = 0f;
 			Time._unscaledDeltaTime = 0f;
-			Time._time = 0f;
 			Time._timeSinceLevelLoad = 0f;
 			Time._timeScale = 1f;
 			Application.targetFrameRate = 30;
@@ -81,7 +80,6 @@ namespace UnityEngine
 				float step = 1f / Fps;
 				Time._unscaledDeltaTime = step;
 				Time._deltaTime = step * Time._timeScale;
-				Time._time += Time._deltaTime;
 				Time._timeSinceLevelLoad += Time._deltaTime;
 				Input._touches = _nextTouches;
 				WakeAll();
@@ -205,7 +203,6 @@ namespace UnityEngine
 
 		static void WakeObject(GameObject go)
 		{
-			go._woken = true;
 			foreach (var c in go._components.ToArray()) {
 				var mb = c as MonoBehaviour;
 				if ((object)mb == null || mb._awoken || mb._destroyed || go._destroyed || !go.activeInHierarchy) continue;
@@ -218,7 +215,6 @@ namespace UnityEngine
 		{
 			_waking++;
 			try {
-				mb._gameObject._woken = true;
 				mb._awoken = true;
 				Call(mb, "Awake");
 			}
@@ -291,7 +287,6 @@ namespace UnityEngine
 				}
 				co._wait = y;
 				co._readyFrame = _frame + 1;
-				if (y is WaitForSeconds) co._until = Time._time + ((WaitForSeconds)y)._seconds;
 				if (y is WaitForEndOfFrame && _inFrame && !_endOfFrame) co._readyFrame = _frame;
 				return;
 			}
@@ -305,7 +300,6 @@ namespace UnityEngine
 				var mb = co._owner;
 				if (mb._destroyed || !mb._gameObject.activeInHierarchy) { co._done = true; continue; }
 				if (endOfFrame != (co._wait is WaitForEndOfFrame) || co._readyFrame > _frame) continue;
-				if (co._wait is WaitForSeconds && Time._time + 1e-4f < co._until) continue;
 				if (co._wait is Coroutine && !((Coroutine)co._wait)._done) continue;
 				Step(co);
 			}

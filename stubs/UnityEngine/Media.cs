@@ -10,7 +10,6 @@ namespace UnityEngine
 		[SerializeField] float m_FieldOfView = 60f;
 
 		public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		public void Render() { }
@@ -60,19 +59,14 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
 		T Get<T>(string name) { object v; return _values.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
 
 		public void SetColor(string name, Color value) { _values[name] = value; }
-		public Color GetColor(string name) { return Get<Color>(name); }
 		public void SetFloat(string name, float value) { _values[name] = value; }
 		public float GetFloat(string name) { return Get<float>(name); }
 		public void SetInt(string name, int value) { _values[name] = value; }
-		public int GetInt(string name) { return Get<int>(name); }
 		public void SetTexture(string name, Texture value) { _values[name] = value; }
-		public Texture GetTexture(string name) { return Get<Texture>(name); }
 	}
 
 	public class Renderer : Component
@@ -107,12 +101,6 @@ namespace UnityEngine
 				return (Material[])m_Materials.Clone();
 			}
 			set { sharedMaterials = value; _instanced = true; }
-		}
-
-		public Material material
-		{
-			get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-			set { materials = new[] { value }; }
 		}
 	}
 
@@ -252,12 +240,6 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active { get; set; }
-
-		public RenderTexture(int width, int height, int depth)
-		{
-			this.width = width;
-			this.height = height;
-		}
 	}
 
 	public class CanvasGroup : Behaviour

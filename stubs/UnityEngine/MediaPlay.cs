@@ -1,6 +1,5 @@
 // Stand-in for Unity's players and assets (Animator, ParticleSystem, AudioSource, AudioClip, AssetBundle, Resources, TextAsset): state only, nothing animated, emitted or heard.
 using System;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -78,12 +77,5 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		readonly byte[] _bytes;
-
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
-
-		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
-		public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
 	}
 }

@@ -46,7 +46,6 @@ namespace UnityEngine
 
 	public static class SleepTimeout
 	{
-		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
 	}
 
@@ -75,26 +74,13 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<int, string> _layers = new Dictionary<int, string>();
 
-		int m_Mask;
-
 		static LayerMask() { Reset(); }
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
 
 		// -1 for a name not defined.
 		public static int NameToLayer(string layerName)
 		{
 			foreach (var kv in _layers) if (kv.Value == layerName) return kv.Key;
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			string name;
-			return _layers.TryGetValue(layer, out name) ? name : "";
 		}
 
 		// Engine.DefineLayer: a layer of the project's settings.
@@ -123,8 +109,6 @@ namespace UnityEngine
 			int value;
 			return _ints.TryGetValue(key, out value) ? value : defaultValue;
 		}
-
-		public static int GetInt(string key) { return GetInt(key, 0); }
 
 		public static void SetInt(string key, int value) { _ints[key] = value; }
 

@@ -62,17 +62,7 @@ namespace UnityEngine
 
 		public Vector3 point { get; internal set; }
 		public float distance { get; internal set; }
-		public Collider collider { get { return _collider; } }
 		public Rigidbody rigidbody { get { return _collider != null ? _collider.attachedRigidbody : null; } }
-		public Transform transform
-		{
-			get
-			{
-				Rigidbody rb = rigidbody;
-				if (rb != null) return rb.transform;
-				return _collider != null ? _collider.transform : null;
-			}
-		}
 	}
 
 	public static class Physics

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
@@ -66,7 +65,6 @@ namespace UnityEngine
 
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -164,19 +162,6 @@ namespace UnityEngine
 				m_Curve = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
 				Array.Sort(m_Curve, (p, q) => p.time.CompareTo(q.time));
 			}
-		}
-
-		public int length { get { return m_Curve.Length; } }
-
-		public int AddKey(float time, float value)
-		{
-			var list = new System.Collections.Generic.List<Keyframe>(m_Curve);
-			int i = 0;
-			while (i < list.Count && list[i].time < time) i++;
-			if (i < list.Count && list[i].time == time) return -1;
-			list.Insert(i, new Keyframe(time, value));
-			m_Curve = list.ToArray();
-			return i;
 		}
 
 		public float Evaluate(float time)
