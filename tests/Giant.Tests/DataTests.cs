@@ -261,7 +261,7 @@ public class DataTests : IDisposable
 			}
 		}
 		Assert.Equal( new[] { 1, 2, 3, 4 }, difficulties.OrderBy( d => d ) );
-		var ids = new List<int> { 1, 2, 3, 4, 103, 106, 108, 110, 111, 120, 121, 130, 131, 140 };
+		var ids = new List<int> { 1, 2, 3, 4, 103, 106, 108, 109, 110, 111, 120, 121, 130, 131, 140 };
 		ids.AddRange( Enumerable.Range( 100, 3 ) );
 		ids.AddRange( Enumerable.Range( 160, 13 ) );
 		ids.AddRange( Enumerable.Range( 200, 6 ) );
