@@ -38,8 +38,11 @@ namespace Host
 			}
 			map.Add( 103, Prefab<ScrollObj103>( 103, new Vector3( 0f, 0.5f, 0f ), block, particle ) );
 			map.Add( 106, Prefab<ScrollObj106>( 106, new Vector3( 0f, 0.5f, 0f ), new Vector3( 1.5f, 1f, 0.8f ), particle, -1, new Vector3( 6f, 0f, 0f ) ) );
-			map.Add( 108, Prefab<ScrollObj108>( 108, new Vector3( 0f, 0.5f, 0f ), small, particle ) );
-			map.Add( 109, Prefab<ScrollObj108>( 109, new Vector3( 0f, 0.5f, 0f ), small, particle ) );
+			// Coins: silver 108 and gold 109 share the coin script.
+			foreach( int id in new[] { 108, 109 } )
+			{
+				map.Add( id, Prefab<ScrollObj108>( id, new Vector3( 0f, 0.5f, 0f ), small, particle ) );
+			}
 			map.Add( 110, Prefab<ScrollObj110>( 110, new Vector3( 0f, 0.5f, 0f ), small, particle ) );
 			map.Add( 111, Prefab<ScrollObj110>( 111, new Vector3( 0f, 0.5f, 0f ), small, particle ) );
 			map.Add( 120, Prefab<ScrollObj120>( 120, new Vector3( 0f, 0.5f, 0f ), block, particle, -1, new Vector3( 0f, 0f, -5f ) ) );
