@@ -112,9 +112,9 @@ namespace Giant.Tests
 		}
 
 		// Ten steps over 0.2 s: after 0.07 s three steps are taken, of a tenth each when constant,
-		// of 10, 9 and 8 fifty-fifths when decelerating; linear takes the whole change at once.
+		// of 10, 9 and 8 fifty-fifths when decelerating; linear moves 0.07 / 0.2 of the way.
 		[Theory]
-		[InlineData( SpriteGaugeIncreaseType.Linear, 0f )]
+		[InlineData( SpriteGaugeIncreaseType.Linear, 65f )]
 		[InlineData( SpriteGaugeIncreaseType.Constant, 70f )]
 		[InlineData( SpriteGaugeIncreaseType.Deceleration, 100f - 2700f / 55f )]
 		public void SpriteGaugeStepsTowardTheRequestedValue( SpriteGaugeIncreaseType type, float midway )
@@ -176,9 +176,9 @@ namespace Giant.Tests
 		public void SceneLayersPushSwapPullAndAreFoundFromTheTop()
 		{
 			Engine.Reset();
-			TestLayer a = null, b = null;
+			TestLayer a = null, b = null, d = null;
 			OtherLayer c = null;
-			Engine.Build( () => { a = Build.Obj<TestLayer>( "A" ); b = Build.Obj<TestLayer>( "B" ); c = Build.Obj<OtherLayer>( "C" ); } );
+			Engine.Build( () => { a = Build.Obj<TestLayer>( "A" ); b = Build.Obj<TestLayer>( "B" ); c = Build.Obj<OtherLayer>( "C" ); d = Build.Obj<TestLayer>( "D" ); } );
 			var frame = MakeFrame( a, b );
 			Engine.Frame();
 			Assert.Equal( (0, 1), (a.Runs, b.Runs) );
@@ -199,6 +199,13 @@ namespace Giant.Tests
 			Assert.True( c == null );
 			Assert.Equal( 1, a.Runs );
 			Assert.True( a.IsTopMost );
+
+			// The bottom layer swapped: its successor takes its place under the frame.
+			a.Next = layer => layer.SwapLayer( d );
+			Engine.Frame();
+			Assert.True( a == null );
+			Assert.Same( d, frame.FindLayer( "D" ) );
+			Assert.Same( frame.transform, d.transform.parent );
 		}
 
 		[Fact]
@@ -381,6 +388,29 @@ namespace Giant.Tests
 		}
 
 		[Fact]
+		public void SoundResumeRestartsOnlyThePlayersThatWerePlaying()
+		{
+			Engine.Reset();
+			SoundManager sound = null;
+			Engine.Build( () =>
+			{
+				sound = Build.Obj<SoundManager>( "Sound" );
+				var clips = new AudioClipMap();
+				clips.Add( "A", Build.Clip( "A" ) );
+				Build.Set( sound, "_audioClipMap", clips );
+			} );
+			Engine.Frame();
+			var looping = sound.AddPlayer( "A", true );
+			var finished = sound.AddPlayer( "A" );
+			finished.Source.Stop();
+			sound.Pause();
+			Assert.False( looping.IsPlaying );
+			sound.Resume();
+			Assert.True( looping.IsPlaying );
+			Assert.False( finished.IsPlaying );
+		}
+
+		[Fact]
 		public void StateStackYieldWaitsRunTheirCallUntilTheyEnd()
 		{
 			Engine.Reset();
@@ -475,6 +505,7 @@ namespace Giant.Tests
 		{
 			var map = new StringMap();
 			Assert.True( map.Add( "a", "1" ) );
+			Assert.Equal( 1, map.Count );
 			Assert.False( map.Add( "a", "2" ) );
 			Assert.Equal( "1", map["a"] );
 			map.Add( "b", "2" );
@@ -547,9 +578,9 @@ namespace Giant.Tests
 			Assert.Equal( Application.persistentDataPath + "/save/slot.bytes", Director.RelativeToDocumentPath( "Save/Slot.bytes" ) );
 			Assert.Equal( Application.temporaryCachePath + "/a.png", Director.RelativeToCachePath( "A.png" ) );
 			Assert.Equal( "/android/ui/title", Director.RelativeToAssetBundlePath( "UI/Title" ) );
-			Assert.Equal( Application.dataPath + "/android/main.obb!/assets/", Director.RelativeToStreamingAssetsPath( "Main.obb" ) );
-			Assert.StartsWith( "jar:file://", Director.RelativeToDocumentUri( "My File" ) );
-			Assert.EndsWith( "/my%20file!/assets/", Director.RelativeToDocumentUri( "My File" ) );
+			Assert.Equal( Application.dataPath + "!/assets/android/main.obb", Director.RelativeToStreamingAssetsPath( "Main.obb" ) );
+			Assert.Equal( "jar:file://" + Application.dataPath + "!/assets/android/main.obb", Director.RelativeToStreamingAssetsUri( "Main.obb" ) );
+			Assert.Equal( "file://" + Application.persistentDataPath + "/my%20file", Director.RelativeToDocumentUri( "My File" ) );
 			// A portrait 640 x 1136 screen: UI 768 high, and as wide as the screen's shape allows.
 			Assert.Equal( 768, Director.UIHeight );
 			Assert.Equal( 433, Director.UIWidth );

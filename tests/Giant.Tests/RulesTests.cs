@@ -381,5 +381,10 @@ public class RulesTests
 		number.Value = 4567;
 		Engine.Frame();
 		Assert.Equal( new[] { 0f, 18f, 36f, 54f }, xs() );
+
+		number.MaxValue = 999;
+		number.Value = 5000;
+		Engine.Frame();
+		Assert.Equal( "999", number.Buffer.ToString() );
 	}
 }

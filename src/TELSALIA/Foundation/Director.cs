@@ -202,7 +202,7 @@ namespace TELSALIA.Foundation
 		
 		public static string RelativeToDocumentUri( string path )
 		{
-			string root = "jar:file://" + RelativeToDocumentPath( path ) + "!/assets/";
+			string root = "file://" + RelativeToDocumentPath( path );
 			string final = System.Uri.EscapeUriString( root );
 			return final;
 		}
@@ -224,7 +224,7 @@ namespace TELSALIA.Foundation
 		public static string RelativeToStreamingAssetsPath( string path )
 		{
 			string root = Application.dataPath;
-			string final = root + "/android/" + path.ToLower() + "!/assets/";
+			string final = root + "!/assets/android/" + path.ToLower();
 			return final;
 		}
 		

@@ -24,7 +24,7 @@ namespace TELSALIA.Foundation
 		{
 			get
 			{
-				if( _dict == null ) return 0;
+				if( _dict == null ) Sync();
 				return _dict.Count;
 			}
 		}

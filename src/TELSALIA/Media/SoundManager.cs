@@ -120,6 +120,7 @@ namespace TELSALIA.Media
 				_player.Stop();
 				foreach( var item in _players )
 				{
+					if( item.IsPlaying == false ) { item.Enabled = false; }
 					item.Pause();
 				}
 			}

@@ -124,7 +124,7 @@ namespace TELSALIA.Process
 
                 nextLayer.PrevLayer = PrevLayer;
                 nextLayer.IsTopMost = true;
-                nextLayer.transform.parent = PrevLayer.transform;
+                nextLayer.transform.parent = transform.parent;
             }
 
             TickLayer = nextLayer;

@@ -138,6 +138,10 @@ namespace TELSALIA.Process
                     task.OnEnter();
                     NeedsSort = true;
                 }
+                else
+                {
+                    task.Discard();
+                }
             }
             _waiting.Clear();
             if (NeedsSort)

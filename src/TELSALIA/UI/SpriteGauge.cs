@@ -150,8 +150,9 @@ namespace TELSALIA.UI
 					// increase point
 					int incPoint = Mathf.FloorToInt( _pastTime * _lerpStep / _lerpTime );
 					float temp = _deltaValue;
-					if( _increaseType == SpriteGaugeIncreaseType.Linear ) // Do nothing
+					if( _increaseType == SpriteGaugeIncreaseType.Linear )
 					{
+						temp *= _pastTime / _lerpTime;
 					}
 					else if( _increaseType == SpriteGaugeIncreaseType.Constant )
 					{

@@ -85,6 +85,7 @@ namespace TELSALIA.UI
 
 			CurrentValue = RequestValue;
 			int curVal   = Mathf.Clamp( CurrentValue, MinValue, MaxValue );
+			RequestValue = CurrentValue = curVal;
 
 			if( Buffer == null )
 			{
