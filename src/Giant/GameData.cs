@@ -133,7 +133,7 @@ public class GameData : Singleton<GameData>
 
 		// Debugスイッチ初期化
 		SoundEnabled = ( PlayerPrefs.GetInt( "SoundSwitch", 1 ) == 0 ) ? false : true;
-		DebugEnabled = ( PlayerPrefs.GetInt( "DebugSwitch", 1 ) == 0 ) ? false : true;
+		DebugEnabled = ( PlayerPrefs.GetInt( "DebugSwitch", 0 ) == 0 ) ? false : true;
 	}
 
 	// 一時データを押し込む

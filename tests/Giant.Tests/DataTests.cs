@@ -183,6 +183,17 @@ public class DataTests : IDisposable
 
 	// ---- ScrollController
 
+	// Rows 0-82 are laid out when the scene wakes and again when the title starts: one ground object
+	// each, none made twice (a second one would wait in the pool).
+	[Fact]
+	public void Reset_LaysEachRowOfGroundOnce()
+	{
+		Start();
+		var grounds = Engine.Objects.Select( go => go.GetComponent<ScrollObject>() ).Where( so => so != null && so.Id >= 1 && so.Id <= 4 ).ToList();
+		Assert.Equal( 83, grounds.Count );
+		Assert.Equal( 83, grounds.Select( so => Mathf.RoundToInt( so.transform.localPosition.z ) ).Distinct().Count() );
+	}
+
 	[Fact]
 	public void GenerateFieldStrip_PlacesTheDrawnSetAfterRow10AndKeepsTheRequiredRecoveries()
 	{

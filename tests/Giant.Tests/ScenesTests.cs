@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Giant.DataModel;
+using Giant.Scene.Gacha;
 using Host;
 
 public class ScenesTests
@@ -87,7 +88,13 @@ public class ScenesTests
 
 		// The redraw panel offers OK and the ad movie; the movie gives the draw back and draws again for free.
 		Assert.Matches("(?m)^AdMovie: button$", Run("wait 6", "show"));
+		// While the movie plays, nothing is drawn again.
+		var movie = UnityEngine.Object.FindObjectOfType<AdfurikunMovieRewardUtility>();
+		movie.enabled = false;
 		Run("click AdMovie", "wait 3");
+		Assert.False(SceneGacha.IsRedrawing);
+		movie.enabled = true;
+		Run("wait 3");
 		Assert.Equal("Gacha", Scene());
 		Assert.Equal(2000, Saved().Coins);
 		Assert.Equal(before.Sum() + 1, GameData.SaveData.UnitObtainCount.Sum());
@@ -132,6 +139,7 @@ public class ScenesTests
 		Assert.Equal("DebugMenu", Scene());
 		Assert.Contains("4,321", shown);
 		Assert.Contains("98,765", shown);
+		Assert.Contains("DebugSwitch: toggle off", shown);
 
 		var content = (RectTransform)Find("Content").transform;
 		Run("click Page02", "wait 1");

@@ -34,6 +34,7 @@ namespace Giant.Common
 			var body = Instantiate(prefab) as GameObject;
 			_body = body.GetComponent<GiantBody>();
 			_animator = body.GetComponent<Animator>();
+			_toneFlag = -1;
 			if (_body == null)
 			{
 				_body = body.AddComponent<GiantBody>();

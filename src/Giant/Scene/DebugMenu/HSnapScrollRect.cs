@@ -150,7 +150,7 @@ public class HSnapScrollRect : ScrollRect {
 		var dx = velocity.x;
 		if (dx > 0) {
 			// ドラッグが左(右寄りの座標)に動いている操作
-			if (CurrentPosition < xMarginMin) {
+			if (Mathf.Abs(CurrentPosition) < xMarginMin) {
 				// 左端到達後はドラッグ抑制
 				dx = 0;
 			}

@@ -213,7 +213,7 @@ public class SceneGacha : SceneFrame<TheModel> {
 			Sm.Timer += Dt;
 			if (AdController.Instance.CanPlayMovie == true) {
 				AdController.Instance.RequestPlayMovie();
-				Sm.Phase = 10;
+				Sm.Phase = 1;
 				Sm.Timer = 0;
 			} else if (Sm.Timer >= 5) {
 				Sm.Phase = 90;
@@ -296,6 +296,7 @@ public class SceneGacha : SceneFrame<TheModel> {
 		tx.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		tx.Apply();
 		var bytes = tx.EncodeToPNG();
+		Destroy(tx);
 		var pngPath = appliDir + "/" + Path.GetRandomFileName() + ".png";
 		File.WriteAllBytes(pngPath, bytes);
 		string message = null;

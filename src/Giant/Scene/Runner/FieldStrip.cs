@@ -25,7 +25,7 @@ namespace Giant.Scene.Runner
         /// <summary>シートNo</summary>
         public int SheetNo {
             get { return _sheetNo; }
-            set { _sheetNo = value; }
+            set { _sheetNo = value; _groupName = string.Empty; }
         }
 
         /// <summary>セルデータの行数</summary>
@@ -34,6 +34,7 @@ namespace Giant.Scene.Runner
             set {
                 if (value != _length) {
                     _length = value;
+                    _groupName = string.Empty;
                     _cells = null;
                 }
             }

@@ -98,10 +98,7 @@ namespace Giant.Scene.Runner
             _adCoinsBalloon.SetActive(!_watchedAd && _dispTotalCoins > 0);
             _adCoinsLabel.text = _dispTotalCoins   .ToString("N0");
             bool enableAd = (Singleton<AdController>.Instance.CanPlayMovie && (Application.internetReachability != NetworkReachability.NotReachable));
-            if(!enableAd)
-            {
-                _adCoinsBalloon.GetComponent<UI.Button>().interactable = enableAd;
-            }
+            _adCoinsBalloon.GetComponent<UI.Button>().interactable = enableAd;
 
             GiantLvMaster lvMaster = GameData.LvMaster;
             float rate = 0.0f;
@@ -343,7 +340,6 @@ namespace Giant.Scene.Runner
             }
             else if(Sm.Phase == 31)
             {
-                _watchedAd = true;
                 Sm.Phase = 20;
                 _valueChanger = delegate(int n)
                 {
@@ -351,7 +347,7 @@ namespace Giant.Scene.Runner
                     GameData.SaveData.Coins += n;
                 };
                 Sm.Push(StateCount_);
-                Sm.Count = _dispTotalCoins;
+                Sm.Count = _watchedAd ? _dispTotalCoins : 0;
             }
             else if(Sm.Phase == 90)
             {
@@ -434,6 +430,7 @@ namespace Giant.Scene.Runner
             {
                 if(!Singleton<AdController>.Instance.IsMoviePlaying)
                 {
+                    _watchedAd = true;
                     Sm.Phase = 99;
                 }
             }
@@ -608,6 +605,7 @@ namespace Giant.Scene.Runner
             tx.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             tx.Apply();
             byte[] bytes = tx.EncodeToPNG();
+            Destroy(tx);
             string image = appliDir + "/" + Path.GetRandomFileName() + ".png";
             File.WriteAllBytes(image, bytes);
 

@@ -582,7 +582,7 @@ namespace Giant.Scene.Runner
                 Sm.Timer += Dt;
                 if (AdController.Instance.CanPlayMovie) {
                     AdController.Instance.RequestPlayMovie();
-                    Sm.Phase = 10;
+                    Sm.Phase = 1;
                     Sm.Timer = 0f;
                 }
                 else if (Sm.Timer >= 5f) {

@@ -126,6 +126,7 @@ namespace Giant.Scene.Runner {
 			}
             Distance = 50;
             GenerateObjects_( 0, 82 );
+            _lastPointer = 82;
             SetEnable( true);
             Tick( 0);
             SetEnable( false);
