@@ -56,9 +56,7 @@ namespace Giant.Scene.Runner
             _countDownNumber.Value = Mathf.FloorToInt(_timer);
 
             var avaibleMovie = AdController.Instance.CanPlayMovie && Application.internetReachability != NetworkReachability.NotReachable;
-            if (!avaibleMovie) {
-                _buttonMovie.interactable = avaibleMovie;
-            }
+            _buttonMovie.interactable = avaibleMovie;
 
             Sm.Update();
         }
