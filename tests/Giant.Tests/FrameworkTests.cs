@@ -331,19 +331,26 @@ namespace Giant.Tests
 			Assert.False( data.UnloadImmediate() );
 		}
 
-		static (MusicManager, AudioSource) MakeMusic()
+		// A music or sound manager with the clips "A" and "B", started.
+		static T MakeAudio<T>( string name ) where T : MonoBehaviour
 		{
 			Engine.Reset();
-			MusicManager music = null;
+			T manager = null;
 			Engine.Build( () =>
 			{
-				music = Build.Obj<MusicManager>( "Music" );
+				manager = Build.Obj<T>( name );
 				var clips = new AudioClipMap();
 				clips.Add( "A", Build.Clip( "A" ) );
 				clips.Add( "B", Build.Clip( "B" ) );
-				Build.Set( music, "_audioClipMap", clips );
+				Build.Set( manager, "_audioClipMap", clips );
 			} );
 			Engine.Frame();
+			return manager;
+		}
+
+		static (MusicManager, AudioSource) MakeMusic()
+		{
+			var music = MakeAudio<MusicManager>( "Music" );
 			return (music, music.GetComponent<AudioSource>());
 		}
 
@@ -390,16 +397,7 @@ namespace Giant.Tests
 		[Fact]
 		public void SoundResumeRestartsOnlyThePlayersThatWerePlaying()
 		{
-			Engine.Reset();
-			SoundManager sound = null;
-			Engine.Build( () =>
-			{
-				sound = Build.Obj<SoundManager>( "Sound" );
-				var clips = new AudioClipMap();
-				clips.Add( "A", Build.Clip( "A" ) );
-				Build.Set( sound, "_audioClipMap", clips );
-			} );
-			Engine.Frame();
+			var sound = MakeAudio<SoundManager>( "Sound" );
 			var looping = sound.AddPlayer( "A", true );
 			var finished = sound.AddPlayer( "A" );
 			finished.Source.Stop();
