@@ -1,4 +1,4 @@
-// Issue 3, item 4: the rules that read the master data and the field strips of data/, through the masters
+// The rules that read the master data and the field strips of data/, through the masters
 // and the Runner scene that Game.Start loads from there.
 using System;
 using System.Collections.Generic;

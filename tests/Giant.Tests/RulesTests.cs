@@ -1,4 +1,4 @@
-// Issue 6, item 2: the rules under the jobs: SaveData's ranges and date bits, the touch reading, the giant's
+// The game's rules: SaveData's ranges and date bits, the touch reading, the giant's
 // falls and blinks, the result's count-up and level-up, the HP bar, the field objects' contact rules, the number text.
 using System;
 using System.Collections.Generic;

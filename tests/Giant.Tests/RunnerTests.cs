@@ -1,4 +1,4 @@
-// Issue 4: the Runner scene as the host builds it, played through typed commands.
+// The Runner scene as the host builds it, played through typed commands.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The save job: SaveDataManager's two slots in the persistent folder, and the MessagePack packing under them.
+// Saving: SaveDataManager's two slots in the persistent folder, and the MessagePack packing under them.
 using System;
 using System.IO;
 using System.Text;
