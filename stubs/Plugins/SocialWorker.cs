@@ -10,7 +10,6 @@ namespace SWorker
 		Success,
 		NotAvailable,
 		Error,
-		Ok = Success,
 	}
 
 	public static class SocialWorker

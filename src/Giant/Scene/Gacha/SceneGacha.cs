@@ -303,13 +303,13 @@ public class SceneGacha : SceneFrame<TheModel> {
 		string url = "http://share.example/game";
 		if (isTwitter == true) {
 			SocialWorker.PostTwitter(message, url, pngPath, (result) => {
-				if (result != SocialWorkerResult.Ok) {
+				if (result != SocialWorkerResult.Success) {
 					SocialWorker.CreateChooser(url, pngPath);
 				}
 			});
 		} else {
 			SocialWorker.PostFacebook(pngPath, (result) => {
-				if (result != SocialWorkerResult.Ok) {
+				if (result != SocialWorkerResult.Success) {
 					SocialWorker.CreateChooser(url, pngPath);
 				}
 			});
