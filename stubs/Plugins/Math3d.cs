@@ -13,7 +13,7 @@ public static class Math3d
 		float c12Sqr = Dot(c12, c12);
 		float planar = Dot(d, c12);
 		if (c12Sqr < 1e-8f || Math.Abs(planar) >= 1e-4f) {
-			intersection = new Vector3(0f, 0f, 0f);
+			intersection = Vector3.zero;
 			return false;
 		}
 		float s = Dot(cd2, c12) / c12Sqr;

@@ -37,12 +37,12 @@ namespace UnityEngine.UI
 
 		public virtual void StopMovement()
 		{
-			m_Velocity = new Vector2(0f, 0f);
+			m_Velocity = Vector2.zero;
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
 		{
-			m_Velocity = new Vector2(0f, 0f);
+			m_Velocity = Vector2.zero;
 		}
 
 		public virtual void OnBeginDrag(PointerEventData eventData)

@@ -11,7 +11,7 @@ namespace UnityEngine
 		internal readonly List<Transform> _children = new List<Transform>();
 		Vector3 _localPosition;
 		Vector3 _localEulerAngles;
-		Vector3 _localScale = new Vector3(1f, 1f, 1f);
+		Vector3 _localScale = Vector3.one;
 
 		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 
@@ -56,7 +56,7 @@ namespace UnityEngine
 			get { return (object)_parent != null ? _parent.rotation * Quaternion.Euler(_localEulerAngles) : Quaternion.Euler(_localEulerAngles); }
 		}
 
-		public Vector3 forward { get { return Apply(WorldRotM(), new Vector3(0f, 0f, 1f)); } }
+		public Vector3 forward { get { return Apply(WorldRotM(), Vector3.forward); } }
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
 
@@ -70,7 +70,7 @@ namespace UnityEngine
 			var wp = position;
 			var wr = WorldRotM();
 			var ws = lossyScale;
-			var oldScale = (object)_parent != null ? _parent.lossyScale : new Vector3(1f, 1f, 1f);
+			var oldScale = (object)_parent != null ? _parent.lossyScale : Vector3.one;
 			var oldRot = (object)_parent != null ? _parent.WorldRotM() : Identity;
 			if ((object)_parent != null) _parent.RemoveChild(this);
 			_parent = p;
@@ -79,7 +79,7 @@ namespace UnityEngine
 				position = wp;
 				var newRot = (object)p != null ? p.WorldRotM() : Identity;
 				if (!IsIdentity(oldRot) || !IsIdentity(newRot)) _localEulerAngles = ToEuler(Mul(Transpose(newRot), wr));
-				var ps = (object)p != null ? p.lossyScale : new Vector3(1f, 1f, 1f);
+				var ps = (object)p != null ? p.lossyScale : Vector3.one;
 				if (ps.x != oldScale.x || ps.y != oldScale.y || ps.z != oldScale.z) {
 					_localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
 				}
