@@ -108,7 +108,7 @@ namespace Giant.Ad
         }
 
 
-        public void ShowIntersAd( IntersAdType index = 0 )
+        public void ShowIntersAd( IntersAdType index = IntersAdType.BeforePlaying )
         {
             IntersAd.showIntersAd(IntersAd.gameObject, (int)index);
         }

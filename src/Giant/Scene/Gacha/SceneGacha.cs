@@ -263,7 +263,7 @@ public class SceneGacha : SceneFrame<TheModel> {
 			}
 		}
 		if (Sm.Phase == 0) {
-			AdController.Instance.ShowIntersAd(0);
+			AdController.Instance.ShowIntersAd(AdController.IntersAdType.BeforePlaying);
 			Sm.Phase = 1;
 		} else if (Sm.Phase == 1) {
 			if (AdController.Instance.HasIntersAdClosed == true) {

@@ -417,7 +417,7 @@ namespace Giant.Scene.Runner
             else if (Sm.Phase == 30) {
                 var index = resultPanel.ExitCode;
                 if (index == 1) {
-                    AdController.Instance.ShowIntersAd(0);
+                    AdController.Instance.ShowIntersAd(AdController.IntersAdType.BeforePlaying);
                     Sm.Phase = 31;
                 }
                 else if (index == 2) {
@@ -538,7 +538,7 @@ namespace Giant.Scene.Runner
             else if (Sm.Phase == 30) {
                 var index = resultPanel.ExitCode;
                 if (index == 1) {
-                    AdController.Instance.ShowIntersAd(0);
+                    AdController.Instance.ShowIntersAd(AdController.IntersAdType.BeforePlaying);
                     Sm.Phase = 31;
                 }
                 else if (index == 2) {
