@@ -303,7 +303,7 @@ public class SaveData
 		ret += "UnitLineUpFlags     " + Convert.ToString( (long)UnitLineUpFlags, 2 ) + System.Environment.NewLine;
 		for ( i = 0; i < UnitObtainCount.Length; i++ )
 		{
-			ret += string.Format( "UnitObtainCount[{0:00}] {1:00}\n", i, (long)UnitObtainCount[ i ] );
+			ret += string.Format( "UnitObtainCount[{0:00}] {1:00}\n", i, UnitObtainCount[ i ] );
 		}
 		ret += "RewardDoneFlags     " + Convert.ToString( (long)RewardDoneFlags, 2 ) + System.Environment.NewLine;
 

@@ -82,7 +82,7 @@ public class SaveDataManager : MonoBehaviour
 		saveData.Version = SaveData.CurrentVersion;
 
 		// エンコードをメモリストリームへ出力
-		byte[] conData = _packer.Pack( (object)saveData );
+		byte[] conData = _packer.Pack( saveData );
 
 		// サムを先頭部に記録する	: チェックサム	: saveData
 		// IV　次の 				: チェックサム	: IV

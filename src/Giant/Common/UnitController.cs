@@ -31,7 +31,7 @@ namespace Giant.Common
 
 		public GameObject AttachBody(GameObject prefab)
 		{
-			var body = Instantiate(prefab) as GameObject;
+			var body = Instantiate(prefab);
 			_body = body.GetComponent<GiantBody>();
 			_animator = body.GetComponent<Animator>();
 			_toneFlag = -1;

@@ -33,7 +33,7 @@ namespace TELSALIA.Process
             var prefab = Prefabs[key];
             if (prefab == null) return null;
 
-            var go = GameObject.Instantiate(prefab) as GameObject;
+            var go = GameObject.Instantiate(prefab);
             if (go == null) return null;
 
             go.name = prefab.name;

@@ -66,7 +66,7 @@ namespace TELSALIA.Process
 
             public static Value Factory(Func<StateStackResult> proc = null)
             {
-                var value = new Value() as Value;
+                var value = new Value();
                 value.CurrentProcess = proc;
                 return value;
             }

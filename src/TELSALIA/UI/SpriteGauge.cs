@@ -65,8 +65,8 @@ namespace TELSALIA.UI
 				if( Mathf.Approximately( _requestValue, value ) ) return;
 				_requestValue = value;
 
-				_srcValue = (float)_currentValue;
-				_dstValue = (float)value;
+				_srcValue = _currentValue;
+				_dstValue = value;
 				_pastTime = 0f;
 				_deltaValue = _dstValue - _srcValue;
 				if( _increaseType == SpriteGaugeIncreaseType.Linear ) // Do nothing
@@ -74,11 +74,11 @@ namespace TELSALIA.UI
 				}
 				else if( _increaseType == SpriteGaugeIncreaseType.Constant )
 				{
-					_deltaValue /= (float)(_lerpStep);
+					_deltaValue /= _lerpStep;
 				}
 				else if( _increaseType == SpriteGaugeIncreaseType.Deceleration )
 				{
-					_deltaValue /= (float)( ((_lerpStep) * (_lerpStep + 1)) >> 1 );
+					_deltaValue /= ((_lerpStep) * (_lerpStep + 1)) >> 1;
 				}
 			}
 		}

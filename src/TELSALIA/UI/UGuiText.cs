@@ -114,7 +114,7 @@ namespace TELSALIA.UI
 			{
 				// New objects take this object's layer and unit scale so that they render as part
 				// of the text.
-				GameObject go = (GameObject)Instantiate(CharPrefab);
+				GameObject go = Instantiate(CharPrefab);
 				UGuiChar sp = go.GetComponent<UGuiChar>();
 				go.name = CharPrefab.name;
 				go.transform.SetParent(transform);

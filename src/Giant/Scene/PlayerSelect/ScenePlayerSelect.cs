@@ -61,7 +61,7 @@ namespace Giant.Scene.PlayerSelect
 				var rad  = deg * Mathf.Deg2Rad;
 				var x    = Mathf.Cos(rad) * 5.0f;
 				var z    = Mathf.Sin(rad) * 5.0f;
-				var root = Instantiate(_prefabs[0]) as GameObject;
+				var root = Instantiate(_prefabs[0]);
 				var uc   = root.GetComponent<UnitController>();
 				root.name = string.Format("unit{0:00}", id);
 				var prefab = GameData.UnitPrefabs[id];

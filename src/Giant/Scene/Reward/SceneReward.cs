@@ -40,7 +40,7 @@ namespace Giant.Scene.Reward
 				{
 					continue;
 				}
-				var go = Instantiate(_prefabs[0]) as GameObject;
+				var go = Instantiate(_prefabs[0]);
 
 				go.name = string.Format("Trophy{0:00}", records[t].Id);
 				go.transform.SetParent(_scrollContent.transform, false);

@@ -80,7 +80,7 @@ namespace Giant.Scene.Runner
             }
 
             var maxLvRecord = Model.GetMaxLvRecord();
-            var maxLvRate = Mathf.Clamp01(maxHp / (float)maxLvRecord.Hp);
+            var maxLvRate = Mathf.Clamp01(maxHp / maxLvRecord.Hp);
             var currRate = ((_renderHp / maxHp) * maxLvRate);
             var targetRate = ((_targetHp / maxHp) * maxLvRate);
             var barSize = 54 + 340.0f * maxLvRate + 6.0f;

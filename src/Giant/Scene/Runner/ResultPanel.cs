@@ -114,7 +114,7 @@ namespace Giant.Scene.Runner
                 {
                     lv0 = lvMaster.Records[_dispLv - 1].Exp;
                 }
-                rate = (float)(_dispExp - lv0) / (float)(lv1 - lv0);
+                rate = (float)(_dispExp - lv0) / (lv1 - lv0);
             }
             _expBar.transform.localScale = new Vector3(rate, 1.0f, 1.0f);
         }

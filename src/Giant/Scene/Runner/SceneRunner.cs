@@ -83,7 +83,7 @@ namespace Giant.Scene.Runner
             var task = Model.RootTask;
             task.Append(Player.GetComponent<TaskNode>(), task);
             var playerPrefab = GameData.UnitPrefabs[saveData.PlayerId];
-            var playerBody = (GameObject)Instantiate(playerPrefab);
+            var playerBody = Instantiate(playerPrefab);
             playerBody.name = "Body";
             playerBody.transform.parent = Player.transform;
             playerBody.transform.localScale = Vector3.one;
@@ -730,7 +730,7 @@ namespace Giant.Scene.Runner
         public void OnPlayerSpeedValueChanged(GameObject sender)
         {
             var v = GetSliderValue_(sender);
-            v = (float)Mathf.FloorToInt(v * 10f) / 10f;
+            v = Mathf.FloorToInt(v * 10f) / 10f;
             Player.MovingDistance = v;
         }
 

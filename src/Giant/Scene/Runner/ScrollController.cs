@@ -215,18 +215,18 @@ namespace Giant.Scene.Runner {
                             }else if( id == 130){
                                 var missile = AllocateObject( 121);
                                 if( missile != null){
-                                    missile.transform.localPosition = worldPos + new Vector3( 0 , 0, (float)1);
-                                    var ms02 = fieldParts.GetComponent<ScrollObj131>();
+                                    missile.transform.localPosition = worldPos + new Vector3( 0 , 0, 1);
+                                    var launcher = fieldParts.GetComponent<ScrollObj131>();
                                     var mi = missile.GetComponent<ScrollObj121>();
-                                    ms02.SetMissile( mi);
+                                    launcher.SetMissile( mi);
                                 }
                             }else if( id == 131){
                                 var missile = AllocateObject( 121);
                                 if( missile != null){
-                                    missile.transform.localPosition = worldPos + new Vector3( 0 , 0, (float)1);
-                                    var rc = fieldParts.GetComponent<ScrollObj130>();
+                                    missile.transform.localPosition = worldPos + new Vector3( 0 , 0, 1);
+                                    var launcher = fieldParts.GetComponent<ScrollObj130>();
                                     var mi = missile.GetComponent<ScrollObj121>();
-                                    rc.SetMissile( mi);
+                                    launcher.SetMissile( mi);
                                 }
                             }
                         }

@@ -33,7 +33,7 @@ namespace Giant.Scene.Runner {
             }
             pos.z = (float)( WorldPosition.z - Controller.Distance);
             if( pos.z < 3){
-                pos += Velocity * Dt * (float)(Direction);
+                pos += Velocity * Dt * Direction;
             }
             rot.y = 0;
             if( Direction > 0){

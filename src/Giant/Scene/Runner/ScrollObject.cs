@@ -222,7 +222,7 @@ namespace Giant.Scene.Runner
 			{
 				//パーティクルをインスタンスして、親を設定します。
 				if( ParticlePrefab == null ){ return; }
-				GameObject instance = (GameObject)Instantiate( ParticlePrefab );
+				GameObject instance = Instantiate( ParticlePrefab );
 				if( instance == null ){ return; }
 
 
