@@ -109,14 +109,13 @@ namespace TELSALIA.Media
 		
 		public void Enqueue( string assetName, bool loop = true )
 		{
-			Record record = null;
 			if( _queue.Count > 0 )
 			{
 				var v = _queue.Peek();
 				if( v.AssetName == assetName ) return;
 			}
 			
-			record = new Record();
+			Record record = new Record();
 			record.AssetName = assetName;
 			record.Looping = loop;
 			_queue.Enqueue( record );

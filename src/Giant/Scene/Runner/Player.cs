@@ -84,8 +84,7 @@ namespace Giant.Scene.Runner
 		{
 			get
 			{
-				bool v = true;
-				return IsDead || IsSinking == v;
+				return IsDead || IsSinking;
 			}
 		}
 		

@@ -88,7 +88,7 @@ namespace Giant.Scene.Runner
             playerBody.transform.parent = Player.transform;
             playerBody.transform.localScale = Vector3.one;
             Player.SetBody(playerBody.GetComponent<GiantBody>());
-            var resultBody = _resultUnitController.AttachBody(playerPrefab);
+            _resultUnitController.AttachBody(playerPrefab);
             if (_rewardManager == null) {
                 _rewardManager = GetComponent<RewardManager>();
             }

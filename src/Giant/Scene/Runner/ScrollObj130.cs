@@ -14,7 +14,6 @@ namespace Giant.Scene.Runner {
         // -------------------------------------------------- //
         protected override StateStackResult StateMain(){
             var ret = StateStackResult.Yield;
-            var player = Model.Player;
             if( Sm.Began){
                 WorldPosition = transform.localPosition;
             }

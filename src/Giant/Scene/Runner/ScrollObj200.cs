@@ -14,7 +14,6 @@ namespace Giant.Scene.Runner
 		protected override StateStackResult StateMain()
 		{
             StateStackResult stateResult = StateStackResult.Yield;
-			Player player = Model.Player;
 
 
 			//--- "InitStateMain" Processing ---
