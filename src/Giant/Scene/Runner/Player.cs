@@ -236,7 +236,7 @@ namespace Giant.Scene.Runner
 			{
 				return false;
 			}
-			if (so.Id == LandformId.One)
+			if (so.Id == LandformId.Ground)
 			{
 				if (this.transform.position.y <= -0.5f)
 				{

@@ -22,6 +22,6 @@ namespace Giant.Scene.Runner
 	// Terrain ids of the ground pieces, compared with ScrollObject.Id.
 	public static class LandformId
 	{
-		public const int One = 1;
+		public const int Ground = 1;
 	}
 }

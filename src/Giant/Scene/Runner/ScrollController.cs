@@ -122,7 +122,7 @@ namespace Giant.Scene.Runner {
 			var stripBuffer = _stripBuffers[0];
 			stripBuffer.Clear();
 			for( int i = 0; i < stripBuffer.Length; ++i){
-				stripBuffer.SetGroundId( i, 1);
+				stripBuffer.SetGroundId( i, LandformId.Ground);
 			}
             Distance = 50;
             GenerateObjects_( 0, 82 );
@@ -189,7 +189,7 @@ namespace Giant.Scene.Runner {
                 var stripBuffer = _stripBuffers[ stripIndex & 1];
                 int id = stripBuffer.GetGroundId( areaIndex);
                 if( id > 0){
-                    if( id == 1){
+                    if( id == LandformId.Ground){
                         if( _lastGroundId == 2 || _lastGroundId == 3){
                             id = 4;
                         }
@@ -425,7 +425,7 @@ namespace Giant.Scene.Runner {
             }
             for( int k = 0; k < buffer.Length; ++k){
                 if( buffer.GetGroundId( k) == 0){
-                    buffer.SetGroundId( k, 1);
+                    buffer.SetGroundId( k, LandformId.Ground);
                 }
             }
 
