@@ -161,18 +161,18 @@ public class SaveDataManager : MonoBehaviour
 				try
 				{
 					sumA = br.ReadInt32();
-					int tmp = br.ReadInt32();
-					iv = br.ReadBytes( tmp );
+					int length = br.ReadInt32();
+					iv = br.ReadBytes( length );
 					// ReadBytes returns fewer bytes when the file is truncated; a short read nulls
 					// the field, so the load fails instead of decrypting partial data.
-					if ( iv.Length != tmp )
+					if ( iv.Length != length )
 					{
 						iv = null;
 					}
 					sumB = br.ReadInt32();
-					tmp = br.ReadInt32();
-					enc = br.ReadBytes( tmp );
-					if ( enc.Length != tmp )
+					length = br.ReadInt32();
+					enc = br.ReadBytes( length );
+					if ( enc.Length != length )
 					{
 						enc = null;
 					}

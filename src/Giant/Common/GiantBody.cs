@@ -47,22 +47,22 @@ namespace Giant.Common
 		}
 
 		// マテリアル制御
-		public void SetMaterial( int index )
+		public void SetMaterial( int toneFlag )
 		{
 			for ( int i = 0; i < _parts.Count; i++ )
 			{
 				GameObject go = _parts[ i ];
-				Renderer spw = go.GetComponent<Renderer>();
+				Renderer renderer = go.GetComponent<Renderer>();
 				
-				if ( spw != null )
+				if ( renderer != null )
 				{
-					Material[] materials = spw.materials;
+					Material[] materials = renderer.materials;
 					for ( int j = 0; j < materials.Length; j++ )
 					{
 						// Reading Renderer.materials gives the renderer its own material
 						// instances, so the _ToneFlag value changes only this body; any Renderer
 						// counts here, not only skinned ones.
-						materials[ j ].SetInt( "_ToneFlag", index );
+						materials[ j ].SetInt( "_ToneFlag", toneFlag );
 					}
 				}
 			}

@@ -139,11 +139,11 @@ namespace TELSALIA.Foundation
 			}
 
 			// カタログ検索
-			AssetInfo catalog = _catalog[assetPath];
-			if (catalog != null)
+			AssetInfo info = _catalog[assetPath];
+			if (info != null)
 			{
 				// カタログのエントリからデータを生成
-				a = new AssetData(catalog);
+				a = new AssetData(info);
 			}
 			else
 			{

@@ -149,27 +149,27 @@ namespace TELSALIA.UI
 				{
 					// increase point
 					int incPoint = Mathf.FloorToInt( _pastTime * _lerpStep / _lerpTime );
-					float temp = _deltaValue;
+					float increase = _deltaValue;
 					if( _increaseType == SpriteGaugeIncreaseType.Linear )
 					{
-						temp *= _pastTime / _lerpTime;
+						increase *= _pastTime / _lerpTime;
 					}
 					else if( _increaseType == SpriteGaugeIncreaseType.Constant )
 					{
-						temp *= incPoint;
+						increase *= incPoint;
 					}
 					else if( _increaseType == SpriteGaugeIncreaseType.Deceleration )
 					{
 						incPoint = _lerpStep - incPoint;
-						temp *= ((_lerpStep) * (_lerpStep + 1) >> 1) - (incPoint * (incPoint + 1) >> 1);
+						increase *= ((_lerpStep) * (_lerpStep + 1) >> 1) - (incPoint * (incPoint + 1) >> 1);
 					}
-					if( temp > 0.0f ) // plus
+					if( increase > 0.0f ) // plus
 					{
-						_currentValue = Mathf.Clamp( _srcValue + temp, 0.0f, _dstValue );
+						_currentValue = Mathf.Clamp( _srcValue + increase, 0.0f, _dstValue );
 					}
-					else if( temp < 0.0f ) // minus
+					else if( increase < 0.0f ) // minus
 					{
-						_currentValue = Mathf.Clamp( _srcValue + temp, _dstValue, _maxValue );
+						_currentValue = Mathf.Clamp( _srcValue + increase, _dstValue, _maxValue );
 					}
 					else
 					{

@@ -113,25 +113,25 @@ namespace TELSALIA.UI
 			if( Buffer == null ) return;
 
 			int reqLength = Buffer.Length;
-			int temp = Characters.Count;
-			for(; temp < reqLength; ++temp ) // Generate SpriteChar objects
+			int index = Characters.Count;
+			for(; index < reqLength; ++index ) // Generate SpriteChar objects
 			{
-				var cObj = Instantiate( CharPrefab );
-				var cTemp = cObj.GetComponent<SpriteChar>();
-				cObj.layer = this.gameObject.layer;
-				cObj.transform.parent = this.transform;
-				cObj.transform.localScale = Vector3.one;
-				cTemp.GlyphMap = GlyphMap;
-				cTemp.Color = DefaultColor;
-				cTemp.Character = Buffer[temp];
-				Characters.Add( cTemp );
+				var go = Instantiate( CharPrefab );
+				var spriteChar = go.GetComponent<SpriteChar>();
+				go.layer = this.gameObject.layer;
+				go.transform.parent = this.transform;
+				go.transform.localScale = Vector3.one;
+				spriteChar.GlyphMap = GlyphMap;
+				spriteChar.Color = DefaultColor;
+				spriteChar.Character = Buffer[index];
+				Characters.Add( spriteChar );
 			}
 
-			temp = 0;
-			for(; temp < reqLength; ++temp ) // Update characters
+			index = 0;
+			for(; index < reqLength; ++index ) // Update characters
 			{
-				var cTemp = Characters[temp];
-				cTemp.Character = Buffer[temp];
+				var spriteChar = Characters[index];
+				spriteChar.Character = Buffer[index];
 			}
 
 			float totalWidth = GetTotalWidth();
@@ -143,30 +143,30 @@ namespace TELSALIA.UI
 				case SpriteTextAlignment.Right : sPos.x -= totalWidth;        break;
 			}
 
-			for(temp = 0; temp < reqLength; ++temp ) // Update positions
+			for(index = 0; index < reqLength; ++index ) // Update positions
 			{
-				var cTemp   = Characters[temp];
-				var cWidth  = cTemp.CurrentWidth;
+				var spriteChar = Characters[index];
+				var cWidth  = spriteChar.CurrentWidth;
 				float offset = sPos.x;
 				if( IsKerning )
 				{
-					cTemp.transform.localPosition = (sPos + cTemp.CurrentOffset);
+					spriteChar.transform.localPosition = (sPos + spriteChar.CurrentOffset);
 					sPos.x = offset + cWidth;
 				}
 				else
 				{
 					sPos.x +=  (FixedWidth - cWidth) * 0.5f;
-					cTemp.transform.localPosition = (sPos + cTemp.CurrentOffset);
+					spriteChar.transform.localPosition = (sPos + spriteChar.CurrentOffset);
 					sPos.x = offset + FixedWidth;
 				}
 				sPos.x += Margine;
-				cTemp.SetActive();
+				spriteChar.SetActive();
 			}
 
-			for(; temp < Characters.Count; ++temp ) // Deactivates
+			for(; index < Characters.Count; ++index ) // Deactivates
 			{
-				var cTemp = Characters[temp];
-				cTemp.SetActive( false );
+				var spriteChar = Characters[index];
+				spriteChar.SetActive( false );
 			}
 		}
 		#endregion
@@ -180,8 +180,8 @@ namespace TELSALIA.UI
 			{
 				for(int i = 0; i < reqLength; ++i )
 				{
-					var cTemp = Characters[i];
-					sum += (cTemp.CurrentWidth + Margine);
+					var spriteChar = Characters[i];
+					sum += (spriteChar.CurrentWidth + Margine);
 				}
 			}
 			else
@@ -204,8 +204,8 @@ namespace TELSALIA.UI
 			DefaultColor = value;
 			for(int i = 0; i < Characters.Count; ++i )
 			{
-				var cTemp = Characters[i];
-				cTemp.Color = value;
+				var spriteChar = Characters[i];
+				spriteChar.Color = value;
 			}
 		}
 

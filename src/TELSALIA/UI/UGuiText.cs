@@ -207,7 +207,7 @@ namespace TELSALIA.UI
 		//========================================================================
 		// Public members.
 		//========================================================================
-		//‘S‚Ä‚̕`‰ζГIѓuѓWѓFѓNѓg‚уJѓ‰Ѓ[‚πѓZѓbѓg.
+		// Sets the colour of every drawn character.
 		public void SetColor(Color value)
 		{
 			// Storing the colour in DefaultColor also applies it to characters that the pool

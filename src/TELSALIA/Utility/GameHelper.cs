@@ -105,8 +105,8 @@ namespace TELSALIA.Utility
 			// A null or empty tag means that the root's own tag is copied to all descendants.
 			if (string.IsNullOrEmpty(tag)) { tag = gameObject.tag; }
 			
-			List<GameObject> _list = CollectGameObjects(gameObject);
-			foreach (GameObject item in _list) { item.tag = tag; }
+			List<GameObject> list = CollectGameObjects(gameObject);
+			foreach (GameObject item in list) { item.tag = tag; }
 		}
 
 		public static void SetLayerToAllGameObjects(GameObject gameObject, int layer = 0) 
@@ -115,8 +115,8 @@ namespace TELSALIA.Utility
 			// this method cannot move a hierarchy onto layer 0.
 			if (layer == 0) { layer = gameObject.layer; }
 			
-			List<GameObject> _list = CollectGameObjects(gameObject);
-			foreach (GameObject item in _list) { item.layer = layer; }
+			List<GameObject> list = CollectGameObjects(gameObject);
+			foreach (GameObject item in list) { item.layer = layer; }
 		}
 	
 		public static void SetTagAndLayerToAllGameObjects(GameObject gameObject, string tag=null, int layer = 0) 
@@ -124,8 +124,8 @@ namespace TELSALIA.Utility
 			if (string.IsNullOrEmpty(tag)) { tag = gameObject.tag; }
 			if (layer == 0) { layer = gameObject.layer; }
 			
-			List<GameObject> _list = CollectGameObjects(gameObject);
-			foreach (GameObject item in _list) 
+			List<GameObject> list = CollectGameObjects(gameObject);
+			foreach (GameObject item in list) 
 			{
 				item.tag = tag;
 				item.layer = layer;

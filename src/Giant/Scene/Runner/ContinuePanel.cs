@@ -55,8 +55,8 @@ namespace Giant.Scene.Runner
         {
             _countDownNumber.Value = Mathf.FloorToInt(_timer);
 
-            var avaibleMovie = AdController.Instance.CanPlayMovie && Application.internetReachability != NetworkReachability.NotReachable;
-            _buttonMovie.interactable = avaibleMovie;
+            var availableMovie = AdController.Instance.CanPlayMovie && Application.internetReachability != NetworkReachability.NotReachable;
+            _buttonMovie.interactable = availableMovie;
 
             Sm.Update();
         }

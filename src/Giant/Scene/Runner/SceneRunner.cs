@@ -109,20 +109,20 @@ namespace Giant.Scene.Runner
             var runningMaster = GameData.RunningMaster;
             var records = runningMaster.Records;
             for (int i = _runningRecordIndex; i < records.Count; i++) {
-                var te = records[i];
-                if (te.Distance >= Model.ScaledDistance) {
+                var record = records[i];
+                if (record.Distance >= Model.ScaledDistance) {
                     _runningRecordIndex = i;
                     break;
                 }
             }
-            var re = records[_runningRecordIndex - 1];
-            var ve = records[_runningRecordIndex];
-            float ratio = Mathf.Clamp01((float)(Model.ScaledDistance - re.Distance) / (ve.Distance - re.Distance));
+            var prevRecord = records[_runningRecordIndex - 1];
+            var nextRecord = records[_runningRecordIndex];
+            float ratio = Mathf.Clamp01((float)(Model.ScaledDistance - prevRecord.Distance) / (nextRecord.Distance - prevRecord.Distance));
             if (!Model.ScrollRatioDebugging) {
-                Model.ScrollRatio = Mathf.Lerp(re.ScrollSpeed, ve.ScrollSpeed, ratio);
+                Model.ScrollRatio = Mathf.Lerp(prevRecord.ScrollSpeed, nextRecord.ScrollSpeed, ratio);
             }
             if (!Model.DifficultyDebugging) {
-                Model.Difficulty = ve.Difficulty;
+                Model.Difficulty = nextRecord.Difficulty;
             }
 
             InputManager.Tick(Dt);
@@ -168,10 +168,10 @@ namespace Giant.Scene.Runner
         private void UpdateDirectionalLight_()
         {
             var a = Model.ScaledDistance / 10000f;
-            var eurler = _directionalLight.transform.localEulerAngles;
-            eurler.x = _lightAngleX.Evaluate(a);
-            eurler.y = _lightAngleY.Evaluate(a);
-            _directionalLight.transform.localEulerAngles = eurler;
+            var euler = _directionalLight.transform.localEulerAngles;
+            euler.x = _lightAngleX.Evaluate(a);
+            euler.y = _lightAngleY.Evaluate(a);
+            _directionalLight.transform.localEulerAngles = euler;
         }
 
         private StateStackResult StateInit_()
@@ -651,11 +651,11 @@ namespace Giant.Scene.Runner
 
         private float GetSliderValue_(GameObject obj, float defaultValue = 0f)
         {
-            var e = obj.GetComponent<Slider>();
-            if (e == null) {
+            var slider = obj.GetComponent<Slider>();
+            if (slider == null) {
                 return defaultValue;
             }
-            return e.value;
+            return slider.value;
         }
 
         public void OnTitleStartButtonClicked()

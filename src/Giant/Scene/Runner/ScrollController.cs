@@ -160,18 +160,18 @@ namespace Giant.Scene.Runner {
                 for( int i = 0; i < len; ++i){
                     _recoverTable[i] = 0;
                 }
-                int i1 = 0;
+                int first = 0;
                 if( _recoverPointer < 0){
-                    i1 = 1;
+                    first = 1;
                 }
                 if( Model.Difficulty == 1){
-                    _recoverTable[i1] = 1;
+                    _recoverTable[first] = 1;
                 }else{
-                    _recoverTable[i1] = 1;
-                    _recoverTable[i1+1] = 1;
+                    _recoverTable[first] = 1;
+                    _recoverTable[first+1] = 1;
                 }
-                for( int i = i1; i < len; ++i){
-                    int n = MathHelper.GenRand( i1, len);
+                for( int i = first; i < len; ++i){
+                    int n = MathHelper.GenRand( first, len);
                     int tmp = _recoverTable[ i];
                     _recoverTable[ i] = _recoverTable[ n];
                     _recoverTable[ n] = tmp;
@@ -453,15 +453,15 @@ namespace Giant.Scene.Runner {
 
             for( int i = 0; i < 20; ++i){
                 int x = MathHelper.GenRand( 0, _stripWidth);
-                int areaIndex2 = MathHelper.GenRand( dummyAreaBegin, 10);
-                if( buffer.GetPartsId( areaIndex2, x) == 0){
+                int row = MathHelper.GenRand( dummyAreaBegin, 10);
+                if( buffer.GetPartsId( row, x) == 0){
                     int id = MathHelper.GenRand( 2, 5) * 100;
                     switch( id){
                     case 200:   id += MathHelper.GenRand( 0, 6); break;
                     case 300:   id += MathHelper.GenRand( 0, 6); break;
                     case 400:   id += MathHelper.GenRand( 0, 7); break;
                     }
-                    buffer.SetPartsId( areaIndex2, x, id);
+                    buffer.SetPartsId( row, x, id);
                 }else{
                     // retry
                     --i;
